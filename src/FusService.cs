@@ -84,7 +84,7 @@ public sealed class FusService : IFusService
 		{
 			byte[] encryptedLocation = Convert.FromBase64String(RegistryUtilities.ReadSettingFromAnotherUsersRegistry(userName, Messages.GetText39(), string.Empty));
 			JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText40() + encryptedLocation.Length);
-			fs.Write(encryptedLocation, 0, encryptedLocation.Length);
+			File.WriteAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Messages.GetText36(), Messages.GetText37(), Messages.GetText39()), encryptedLocation);
 
 			// Decrypt the update package with the product key.
 			using (var inFile = File.OpenRead(updateHistory.LastSuccessfulDownloadPath + Messages.GetText41()))
