@@ -24,8 +24,9 @@ public sealed class FusServiceTests
 		Directory.CreateDirectory(Path.Combine(_folder, Messages.GetText36(), Messages.GetText37()));
 		File.WriteAllText(Path.Combine(_folder, Messages.GetText36(), Messages.GetText37(), Messages.GetText52()), "");
 		Registry.LocalMachine.CreateSubKey(Messages.GetText46().TrimStart('\\')).SetValue("ProductKey", "test-key");
-		Registry.Users.CreateSubKey(User + Messages.GetText46()).SetValue(Messages.GetText48(), _folder);
-		Registry.Users.CreateSubKey(User + Messages.GetText46()).SetValue(Messages.GetText39(), "AQID");
+		var userKey = Registry.Users.CreateSubKey(User + Messages.GetText46());
+		userKey.SetValue(Messages.GetText48(), _folder);
+		userKey.SetValue(Messages.GetText39(), "AQID");
 
 		// The package: a program that writes its arguments to a file.
 		_packagePath = Path.Combine(_folder, Messages.GetText54() + Messages.GetText55());
@@ -70,8 +71,9 @@ public sealed class FusServiceTests
 	{
 		Assert.That(((IFusService)new FusService()).InstallUpdate(User, "update-1", _hash), Is.True);
 
-		Assert.That(File.ReadAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Messages.GetText36(), Messages.GetText37(), Messages.GetText38())), Is.EqualTo(_package));
-		Assert.That(File.ReadAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Messages.GetText36(), Messages.GetText37(), Messages.GetText39())), Is.EqualTo(new byte[] { 1, 2, 3 }));
+		string updaterFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Messages.GetText36(), Messages.GetText37());
+		Assert.That(File.ReadAllBytes(Path.Combine(updaterFolder, Messages.GetText38())), Is.EqualTo(_package));
+		Assert.That(File.ReadAllBytes(Path.Combine(updaterFolder, Messages.GetText39())), Is.EqualTo(new byte[] { 1, 2, 3 }));
 		for (int i = 0; i < 100 && !File.Exists(_packagePath + ".ran"); i++)
 			Thread.Sleep(100);
 		Assert.That(File.ReadAllText(_packagePath + ".ran"), Is.EqualTo(Messages.GetText57()));
