@@ -17,7 +17,7 @@ public sealed class FusService : IFusService
 	/// <returns>True to indicate acknowledgment.</returns>
 	bool IFusService.Ping(int intValue)
 	{
-		JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText31() + intValue);
+		Global.Log.Info(Messages.GetText31() + intValue);
 
 		return true;
 
@@ -35,7 +35,7 @@ public sealed class FusService : IFusService
 		bool result = false;
 		UpdateHistory updateHistory = null;
 
-		JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText32() + userName);
+		Global.Log.Info(Messages.GetText32() + userName);
 
 		try
 		{
@@ -43,7 +43,7 @@ public sealed class FusService : IFusService
 		}
 		catch (Exception ex)
 		{
-			JaldeMex.SoftwareUpdate.Global.Log.Error(Messages.GetText33(), ex);
+			Global.Log.Error(Messages.GetText33(), ex);
 		}
 		if (updateHistory != null)
 		{
@@ -54,7 +54,7 @@ public sealed class FusService : IFusService
 			}
 			catch (Exception ex)
 			{
-				JaldeMex.SoftwareUpdate.Global.Log.Error(Messages.GetText34(), ex);
+				Global.Log.Error(Messages.GetText34(), ex);
 			}
 		}
 		return result;
@@ -83,7 +83,7 @@ public sealed class FusService : IFusService
 		using (var fs = File.Create(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Messages.GetText36(), Messages.GetText37(), Messages.GetText38())))
 		{
 			byte[] encryptedLocation = Convert.FromBase64String(RegistryUtilities.ReadSettingFromAnotherUsersRegistry(userName, Messages.GetText39(), string.Empty));
-			JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText40() + encryptedLocation.Length);
+			Global.Log.Info(Messages.GetText40() + encryptedLocation.Length);
 			File.WriteAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Messages.GetText36(), Messages.GetText37(), Messages.GetText39()), encryptedLocation);
 
 			// Decrypt the update package with the product key.
@@ -104,14 +104,14 @@ public sealed class FusService : IFusService
 		}
 
 		var fi = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Messages.GetText36(), Messages.GetText37(), Messages.GetText38()));
-		JaldeMex.SoftwareUpdate.Global.Log.Info(String.Format(Messages.GetText42(), fi.Length));
+		Global.Log.Info(String.Format(Messages.GetText42(), fi.Length));
 
 		string fileHash;
 		using (var sha = new HMACSHA512(salt))
 		using (var stream = File.OpenRead(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Messages.GetText36(), Messages.GetText37(), Messages.GetText38())))
 		{
 			fileHash = Convert.ToBase64String(sha.ComputeHash(stream));
-			JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText43() + fileHash);
+			Global.Log.Info(Messages.GetText43() + fileHash);
 		}
 
 		if (fileHash != packageHash)
@@ -139,7 +139,7 @@ public sealed class FusService : IFusService
 				throw new FileNotFoundException(Messages.GetText49());
 		}
 
-		JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText50() + softwareUpdateFolder + Messages.GetText51());
+		Global.Log.Info(Messages.GetText50() + softwareUpdateFolder + Messages.GetText51());
 
 		string expectedPath = Path.Combine(softwareUpdateFolder, Messages.GetText36(), Messages.GetText37(), Messages.GetText52());
 		if (!File.Exists(expectedPath))
@@ -165,17 +165,17 @@ public sealed class FusService : IFusService
 			FileInfo fi = new FileInfo(packagePath);
 			if (fi.Name.StartsWith(Messages.GetText54()) && fi.Name.EndsWith(Messages.GetText55()))
 			{
-				JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText56());
+				Global.Log.Info(Messages.GetText56());
 				process.StartInfo.Arguments = Messages.GetText57();
 			}
 			process.StartInfo.UseShellExecute = true;
 			process.StartInfo.CreateNoWindow = true;
 
-			JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText58() + process.ToString() + Messages.GetText59() + process.StartInfo.ToString() + Messages.GetText60());
+			Global.Log.Info(Messages.GetText58() + process.ToString() + Messages.GetText59() + process.StartInfo.ToString() + Messages.GetText60());
 			if (!process.Start())
 				throw new Exception(Messages.GetText61());
 
-			JaldeMex.SoftwareUpdate.Global.Log.Info(Messages.GetText62() + process.Id);
+			Global.Log.Info(Messages.GetText62() + process.Id);
 		}
 	}
 }

@@ -5,7 +5,7 @@ using System.ServiceProcess;
 [RunInstaller(true)]
 public sealed class FusServiceInstaller : Installer
 {
-	private System.ComponentModel.IContainer components;
+	private IContainer components;
 
 	private ServiceProcessInstaller _serviceProcessInstaller;
 
